@@ -214,15 +214,14 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		yield return new WaitForSeconds(0.9f);
 		
 		float noCalls = 12.5f;
-		// The step is about a twelfth of the win, yet the shown credits rise by only 1 per step.
-		// The display lags, and the closing updateCredits corrects it.
+		// The step is about a twelfth of the win, and the shown credits rise by the step.
 		int increaseAmount = (int)(System.Math.Abs(mWinning)/noCalls);
 		if (increaseAmount < 1) {
 			increaseAmount = 1;
 		}
 		while(mWinning > 0.1f) {
 			mWinning -= increaseAmount;
-			initialCredits += 1;
+			initialCredits += increaseAmount;
 			winningsAdded += 1;
 			creditTextMesh.text = initialCredits + string.Empty;
 			yield return new WaitForSeconds(0.08f);
@@ -512,9 +511,9 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		playSound(this.winningsSource);
 		float noCalls = 5;
 		int decreaseAmount = 1;
-		this.initialCredits = SlotsPreferences.Instance.Credits;
 		// The win is moved one credit per 0.08 s step. Credits were already added in
-		// onRotationFinished, so this only animates the display.
+		// onRotationFinished, so this only animates the display from the balance before the win.
+		this.initialCredits = SlotsPreferences.Instance.Credits - this.mWinning;
 		while ((this.mWinning -= decreaseAmount) > 0.1f) {
 			initialCredits += decreaseAmount;
 			creditTextMesh.text = initialCredits + string.Empty;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 public class Variation
@@ -12,6 +13,7 @@ public class Variation
 	/// <summary>
 	/// Each entry lists three faces and then a count of occurrences.
 	/// </summary>
+	[Newtonsoft.Json.JsonProperty]
 	private int[][] weightTable;	// { {face 0, face 1, face 2}, number of occurences }
 	
 	/// <summary>
@@ -50,13 +52,28 @@ public class Variation
 	
 	public int getBonus (int bet) {
 		int winBonus = 0;
-		// Random.Range(0, 3) on ints returns 0, 1 or 2, and all chances are below 1, so only a 0
-		// passes: one chance in three for any bet from 1 to 3.
-		if(bet > 0 && bet < 4 && UnityEngine.Random.Range(0, 3) <= luckyCoinChance[bet - 1]){
+		// A draw between 0 and 1 passes with the bet's luckyCoinChance.
+		if(bet > 0 && bet < 4 && UnityEngine.Random.Range(0f, 1f) <= luckyCoinChance[bet - 1]){
 			winBonus =  luckyCoinBonus;
 		}
 		
 		return winBonus;
+	}
+	
+	/// <summary>
+	/// Draws the faces of the next spin from the weight table: symbolSequence holds each entry's index
+	/// as often as it occurs, shuffled, so over one pass each entry comes up exactly its count. Null
+	/// without a weight table.
+	/// </summary>
+	public int[] getWeightedFaces(){
+		if(weightTable == null){
+			return null;
+		}
+		if(symbolSequence == null || symbolSequenceIndex >= symbolSequence.Length){
+			symbolSequence = Enumerable.Range(0, weightTable.Length).SelectMany(i => Enumerable.Repeat(i, weightTable[i][3])).OrderBy(i => UnityEngine.Random.Range(0f, 1f)).ToArray();
+			symbolSequenceIndex = 0;
+		}
+		return weightTable[symbolSequence[symbolSequenceIndex++]].Take(3).ToArray();
 	}
 	
 	/// <summary>

@@ -1,0 +1,15 @@
+/// <summary>
+/// One instance of T, made on first use.
+/// </summary>
+public class MySingleton<T> where T : new() {
+	private static T instance;
+
+	public static T Instance {
+		get {
+			if(instance == null) {
+				instance = new T();
+			}
+			return instance;
+		}
+	}
+}
