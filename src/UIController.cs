@@ -47,7 +47,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	private string[] reelsResult;
 
 	private ResultChecker resultChecker;
-	private AudioSource buttonSource, reelSpinSource;
+	private AudioSource buttonSource, reelSpinSource, reelStopSource;
 	private float winningsAdded = 0;
 	private float mWinning = 0;
 
@@ -81,6 +81,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		loseSource = AddAudio ("sounds/lose", false, true, 1.0f);
 		buttonSource = AddAudio ("sounds/button", false, true, 1.0f);
 		reelSpinSource = AddAudio ("sounds/spin", false, true, 1.0f);
+		reelStopSource = AddAudio ("sounds/reel_stop", false, true, 1.0f);
 		
 		this.menuDialogComponent = menuDialogRequest.GetComponent<dialogrequest.AppsDialogRequest>();
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
@@ -342,12 +343,13 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		}
 		
 		// A tap during a payout count skips the animation and shows the final balance. The
-		// mini-game check runs first so that skipping cannot avoid it.
+		// mini-game check follows so that skipping cannot avoid it, and a mini-game it opens keeps
+		// the spin locked.
 		if(this.mWinning > 0 && this.isRunning) {
+			StopCreditTransfer();
 			if(!this.minigameShown) {
 				checkShowMiniGame();
 			}
-			StopCreditTransfer();
 		}
 		switch(collider.gameObject.name) {
 		case bSpin:
@@ -604,6 +606,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	public void removeHUD(){
 		dialogShown = false;
 		menuDialogRequest.SetActive(false);
+		exitDialogComponent.gameObject.SetActive(false);
 	}
 	
 	public void updateCredits() {
@@ -639,15 +642,12 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 			reelSpinSource.Stop();
 		}
 
-		AudioSource soundSource;
-		// Each stop adds a new AudioSource component to this object.
-		soundSource = AddAudio("sounds/reel_stop", false, true, 1.0f);
-		playSound(soundSource);
+		playSound(reelStopSource);
 			
 		if(mWinning > 0) {
 			playSound(winSource);
 		 	SlotsPreferences.Instance.Credits += mWinning;
-			StartCoroutine("ScoreCoroutine", winningsSource);
+			StartCoroutine("ScoreCoroutine");
 			// Win size picks the animation: 1000 and above big, 50 and above medium, anything else
 			// small.
 			if(mWinning >= 1000) {

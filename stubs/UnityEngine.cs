@@ -169,10 +169,15 @@ namespace UnityEngine {
 		internal bool awoken, started;
 		internal readonly List<Routine> routines = new List<Routine>();
 
-		/// <summary>Runs the named coroutine, handing it the value where it takes one.</summary>
+		/// <summary>Runs the named coroutine with the value, if one is given; as in Unity, one whose parameters don't match is refused with an error and not run.</summary>
 		public void StartCoroutine(string methodName, object value = null) {
 			MethodInfo method = GetType().GetMethod(methodName, PlayerLoop.Any);
-			Routine routine = new Routine { name = methodName, body = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value }) };
+			object[] args = value == null ? null : new[] { value };
+			if (method.GetParameters().Length != (args?.Length ?? 0)) {
+				Console.Error.WriteLine($"StartCoroutine: {methodName} takes {method.GetParameters().Length} parameters, not {args?.Length ?? 0}");
+				return;
+			}
+			Routine routine = new Routine { name = methodName, body = (IEnumerator)method.Invoke(this, args) };
 			routines.Add(routine);
 			PlayerLoop.Step(this, routine);
 		}

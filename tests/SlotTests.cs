@@ -142,7 +142,7 @@ public class SlotTests {
 	}
 
 	[Fact]
-	public void ATapDuringTheWinCountShowsTheFinalBalanceAtOnce() {
+	public void ATapDuringTheWinCountShowsTheFinalBalanceAtOnceAndADueMiniGame() {
 		Ready(1000, 3);
 		int framesSinceTap = -1;
 		float shownAfterTap = 0;
@@ -159,6 +159,24 @@ public class SlotTests {
 		}
 		Assert.Equal(Prefs.Credits, shownAfterTap);
 		Assert.Equal("0", Scene.Text("paid"));
+		// A spin tapped when the count ends on a mini-game opens it, and no spin starts under it.
+		bool tapped = false;
+		for(int spin = 0; spin < 50 && !tapped; spin++) {
+			Scene.Command("cancel");
+			Prefs.SpinCount = 3;
+			Prefs.NextMiniGame = 0;
+			Scene.Command("spin");
+			Scene.Command("spin", () => {
+				if(!tapped && Scene.Text("paid") != "0") {
+					tapped = true;
+					Tap("spin");
+				}
+			});
+		}
+		bool miniGameOpen = Open("minigame");
+		Scene.Command("cancel");
+		Assert.True(miniGameOpen);
+		Assert.Equal(5, Prefs.SpinCount);
 	}
 
 	[Fact]
