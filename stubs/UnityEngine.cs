@@ -172,9 +172,9 @@ namespace UnityEngine {
 		/// <summary>Runs the named coroutine with the value, if one is given; as in Unity, one whose parameters don't match is refused with an error and not run.</summary>
 		public void StartCoroutine(string methodName, object value = null) {
 			MethodInfo method = GetType().GetMethod(methodName, PlayerLoop.Any);
-			object[] args = value == null ? null : new[] { value };
-			if (method.GetParameters().Length != (args?.Length ?? 0)) {
-				Console.Error.WriteLine($"StartCoroutine: {methodName} takes {method.GetParameters().Length} parameters, not {args?.Length ?? 0}");
+			object[] args = value == null ? new object[0] : new[] { value };
+			if (method.GetParameters().Length != args.Length) {
+				Console.Error.WriteLine($"StartCoroutine: {methodName} takes {method.GetParameters().Length} parameters, not {args.Length}");
 				return;
 			}
 			Routine routine = new Routine { name = methodName, body = (IEnumerator)method.Invoke(this, args) };
