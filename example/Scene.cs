@@ -52,7 +52,7 @@ public static class Scene {
 		ui.textCreditObject = MakeText("credits", "");
 		ui.textBetObject = MakeText("bet", "1");
 		ui.textPaidObject = MakeText("paid", "0");
-		foreach(string button in new[] { UiController.bAudio, UiController.bBetMax, UiController.bBetOne, UiController.bLeader, UiController.bSpin }) {
+		foreach(string button in new[] { UiController.bAudio, UiController.bBetMax, UiController.bBetOne, UiController.bMenu, UiController.bSpin }) {
 			Make(button, null, true);
 		}
 		ui.soundButton = objects[UiController.bAudio];

@@ -17,7 +17,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	public const string bAudio = "audio";
 	public const string bBetMax = "betmax";
 	public const string bBetOne = "betone";
-	public const string bLeader = "menu";
+	public const string bMenu = "menu";
 	public const string bSpin = "spin";
 
 	public GameObject textCreditObject;
@@ -391,7 +391,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 			toggleSound(collider);
 			playSound (buttonSource);
 			break;
-		case bLeader:
+		case bMenu:
 			if(!this.isRunning) {
 				this.showMenuDialog();	
 			}
@@ -584,9 +584,9 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	}
 	
 	public bool checkMiniGame() {
-		int miniGameTier = SlotsPreferences.Instance.SpinCount;
+		int spinCount = SlotsPreferences.Instance.SpinCount;
 		// A mini-game comes up when SpinCount is a multiple of the current tier's interval.
-		if(miniGameTier > 0 && miniGameTier % SlotsPreferences.Instance.miniGameTiers[SlotsPreferences.Instance.NextMiniGame % SlotsPreferences.Instance.miniGameTiers.Length] == 0) {
+		if(spinCount > 0 && spinCount % SlotsPreferences.Instance.miniGameTiers[SlotsPreferences.Instance.NextMiniGame % SlotsPreferences.Instance.miniGameTiers.Length] == 0) {
 			return true;
 		} else {
 			return false;
