@@ -91,8 +91,8 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		
 		miniGameObjComponent = miniGameObject.GetComponent<minigame.MiniGameObjects>();
 		// These are static events, so this handler is added to a list shared by every instance.
-		minigame.MiniGameObjects.OnWin += new minigame.MiniGameObjects.WinAction(HandleOnWin);
-		minigame.MiniGameObjects.OnCancel += new System.Action(HandleCancelMiniGame);
+		minigame.MiniGameObjects.OnWin += HandleOnWin;
+		minigame.MiniGameObjects.OnCancel += HandleCancelMiniGame;
 		this.isRunning = false;
 		
 		creditTextMesh = this.textCreditObject.GetComponent<TextMesh>();
@@ -163,11 +163,10 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	/// </summary>
 	private void updateCamera() {
 		//Target width
-		Rect rect = Camera.main.rect;
-    	float gameplayAspectRatio = rect.width / Camera.main.rect.height;
+    	float gameplayAspectRatio = Camera.main.rect.width / Camera.main.rect.height;
 
     	//Scale factor
-    	float windowAspectRatio = (float)Screen.width / (float)Screen.height;
+    	float windowAspectRatio = (float)Screen.width / Screen.height;
 		Camera.main.orthographicSize = Camera.main.orthographicSize * (gameplayAspectRatio / windowAspectRatio);
 
 	}
@@ -188,7 +187,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		// Step size chosen so the count-down ends in about the length of the lose sound, at 0.01 s
 		// per step. A loss of 700 gives (int)(700 * 0.02 / 1.358) = 10 per step, or 70 steps.
 		// Small losses fall back to 1 per step.
-		int decreaseAmount = (int)(System.Math.Abs(mWinning) * 0.02f/soundDuration);
+		int decreaseAmount = (int)(Math.Abs(mWinning) * 0.02f/soundDuration);
 		if (decreaseAmount < 1) {
 			decreaseAmount = 1;
 		}
@@ -216,7 +215,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		
 		float noCalls = 12.5f;
 		// The step is about a twelfth of the win, and the shown credits rise by the step.
-		int increaseAmount = (int)(System.Math.Abs(mWinning)/noCalls);
+		int increaseAmount = (int)(Math.Abs(mWinning)/noCalls);
 		if (increaseAmount < 1) {
 			increaseAmount = 1;
 		}
@@ -305,7 +304,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		// button objects must be named like the b* constants.
 		if (Input.GetMouseButtonDown(0)) {
 			Vector3 mousePosition = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
-			Vector2 tappedPoint = new Vector2((float)mousePosition.x, (float)mousePosition.y);
+			Vector2 tappedPoint = new Vector2(mousePosition.x, mousePosition.y);
 
 			// Check which element's collider was hit.
 			Collider2D collider = Physics2D.OverlapPoint (tappedPoint);
@@ -453,7 +452,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		isRunning = true;
 		playReelSpin();
 
-		System.Collections.ArrayList payline = null;
+		ArrayList payline;
 		// A non-null payline forces each reel to stop on the given face. A null one leaves the
 		// reels free (ResultIndex -1).
 		resultChecker.getWinResult(SlotsPreferences.Instance.SpinCount,out payline);
@@ -499,9 +498,8 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	}
 	
 	private AudioSource AddAudio (string clipName, bool loop, bool playAwake, float vol) {
-			AudioClip test = Resources.Load<AudioClip> (clipName);
 			AudioSource newAudio = this.gameObject.AddComponent<AudioSource>();
-			newAudio.clip = test;
+			newAudio.clip = Resources.Load<AudioClip> (clipName);
 			newAudio.loop = loop;
 			newAudio.playOnAwake = playAwake;
 			newAudio.volume = vol;
@@ -511,7 +509,6 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 	IEnumerator ScoreCoroutine(){
 		yield return new WaitForSeconds(0.9f);
 		playSound(this.winningsSource);
-		float noCalls = 5;
 		int decreaseAmount = 1;
 		// The win is moved one credit per 0.08 s step. Credits were already added in
 		// onRotationFinished, so this only animates the display from the balance before the win.
@@ -540,7 +537,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		StopCoroutine("DecScoreMiniGameCoroutine");
 		StopCoroutine("ScoreMiniGameCoroutine");
 		StopCoroutine("WinLinesCoroutine");
-		paidTextMesh.text = 0.0f + string.Empty;
+		paidTextMesh.text = "0";
 		mWinning = 0;
 		updateCredits();
 		isRunning = false;
@@ -618,8 +615,6 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 		// Time left in ms before free coins can be claimed again; a negative value means a claim
 		// is allowed now.
 		long timeLeft = SlotsPreferences.Instance.RechargePeriod - ((DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) - SlotsPreferences.Instance.LastTime);
-		int sec = (int) ((timeLeft / 1000 ) % 60 );
-		int min = (int) ((timeLeft / (1000*60)) % 60);
 
 		if(timeLeft < 0) {
 			return true;

@@ -81,10 +81,9 @@ public class Variation
 	/// the line for each reel.
 	/// </summary>
 	public int[] getInitialFaces(){
-		int[] initialFaces = new int[]{paytable[1][0],paytable[0][0],paytable[2][0],
+		return new int[]{paytable[1][0],paytable[0][0],paytable[2][0],
 										paytable[1][1],paytable[0][1],paytable[2][1],
 										paytable[1][2],paytable[0][2],paytable[2][2]};
-		return initialFaces;
 		
 	}
 }
